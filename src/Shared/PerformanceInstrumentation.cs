@@ -213,12 +213,12 @@ namespace Shared
                     };
 
                     AnalyticsProperty[] analyticsProperties = new AnalyticsProperty[] {
-                        new AnalyticsProperty { propertyName = GalretiaAnalyticsConst.CUSTOM_DIMENSION_WORKSPACE_URL, propertyValue = _workspaceUrl }
+                        new AnalyticsProperty { propertyName = CtxAnalyticsConst.CUSTOM_DIMENSION_WORKSPACE_URL, propertyValue = _workspaceUrl }
                     };
 
                     PerformanceInstrumentation.Instance.GalretiaAnalytics.LogEventWithProperties(
-                        GalretiaAnalyticsConst.CATEGORY_PERFORMANCE,
-                        GalretiaAnalyticsConst.ACTION_CWA_FTU,
+                        CtxAnalyticsConst.CATEGORY_PERFORMANCE,
+                        CtxAnalyticsConst.ACTION_CWA_FTU,
                         Newtonsoft.Json.JsonConvert.SerializeObject(_loginNeededActionLabel),
                         1,
                         analyticsProperties,
@@ -273,7 +273,7 @@ namespace Shared
                 try
                 {
                     AnalyticsProperty[] analyticsProperties = new AnalyticsProperty[] {
-                    new AnalyticsProperty { propertyName = GalretiaAnalyticsConst.CUSTOM_DIMENSION_WORKSPACE_URL, propertyValue = _workspaceUrl }
+                    new AnalyticsProperty { propertyName = CtxAnalyticsConst.CUSTOM_DIMENSION_WORKSPACE_URL, propertyValue = _workspaceUrl }
                 };
 
                     string actionName = string.Empty;
@@ -287,7 +287,7 @@ namespace Shared
                         {
                             TotalTimeToWorkspace = CalculateTimeTakenBetweenEvents("OnApplicationStart", "WSUI_loaded").TotalSeconds
                         };
-                        actionName = GalretiaAnalyticsConst.ACTION_CWA_RTU_LOGIN_NOT_NEEDED;
+                        actionName = CtxAnalyticsConst.ACTION_CWA_RTU_LOGIN_NOT_NEEDED;
                     }
                     else if (_flowType == FlowType.RTUWithTokenRefresh)
                     {
@@ -296,7 +296,7 @@ namespace Shared
                             TimeToRefresh = CalculateTimeTakenBetweenEvents("OnApplicationStart", "RefreshTokenFlowFinished").TotalSeconds,
                             TimeToWorkspace = CalculateTimeTakenBetweenEvents("WorkspaceLoadStarted", "WSUI_loaded").TotalSeconds
                         };
-                        actionName = GalretiaAnalyticsConst.ACTION_CWA_RTU_TOKEN_REFRESH_NEEDED;
+                        actionName = CtxAnalyticsConst.ACTION_CWA_RTU_TOKEN_REFRESH_NEEDED;
                     }
                     else
                     {
@@ -310,12 +310,12 @@ namespace Shared
                             NumberOfUrlsNavigatedForAuth = _timeTakenToNavigateUrls.Count,
                             NumberOfUrlsWithHighIdleTime = urlsIdleResult.Item2
                         };
-                        actionName = GalretiaAnalyticsConst.ACTION_CWA_RTU_LOGIN_NEEDED;
+                        actionName = CtxAnalyticsConst.ACTION_CWA_RTU_LOGIN_NEEDED;
                     }
 
                     actionLabel = Newtonsoft.Json.JsonConvert.SerializeObject(actionLabelObj);
                     PerformanceInstrumentation.Instance.GalretiaAnalytics.LogEventWithProperties(
-                        GalretiaAnalyticsConst.CATEGORY_PERFORMANCE,
+                        CtxAnalyticsConst.CATEGORY_PERFORMANCE,
                         actionName,
                         actionLabel,
                         1,
@@ -367,7 +367,7 @@ namespace Shared
         private PerformanceInstrumentation()
         {
             ldFeatureFlagHelper = FeatureFlagDotNetHelper.FeatureFlagDotNetHelper.GetFeatureFlagHelper();
-            GalretiaAnalytics = Analytics.GalretiaAnalytics.GetAnalytics();
+            GalretiaAnalytics = CtxAnalytics.GetAnalytics();
         }
 
         /// <summary>
@@ -375,7 +375,7 @@ namespace Shared
         /// </summary>
         private bool isFTUFlow;
 
-        public IGalretiaAnalytics GalretiaAnalytics;
+        public ICtxAnalytics GalretiaAnalytics;
 
         public static PerformanceInstrumentation Instance
         {

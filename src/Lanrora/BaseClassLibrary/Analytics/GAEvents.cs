@@ -219,7 +219,7 @@ namespace Lanrora.BaseClassLibrary.Analytics
         private static bool IsItTimeToTriggerGaEvent(string regKeyName)
         {
             DateTime prevTime;
-            if (DateTime.TryParse(Registry.GetValue(LANRORA_KEY, regKeyName, DateTime.MinValue).ToString(), out prevTime))
+            if (DateTime.TryParse(Microsoft.Win32.Registry.GetValue(LANRORA_KEY, regKeyName, DateTime.MinValue).ToString(), out prevTime))
             {
                 // Days counts whole elapsed days, so 23 hours after the last send gives 0 and no
                 // event; 24 hours or more gives at least 1.
@@ -231,7 +231,7 @@ namespace Lanrora.BaseClassLibrary.Analytics
         {
             // Stored in the current culture's text form, which is the form DateTime.TryParse reads
             // back above.
-            Registry.SetValue(LANRORA_KEY, regKeyName, DateTime.Now.ToString());
+            Microsoft.Win32.Registry.SetValue(LANRORA_KEY, regKeyName, DateTime.Now.ToString());
         }
         /// <summary>
         /// Buckets the count so the exact number is not sent: count 137 with interval 50 gives

@@ -25,7 +25,7 @@ namespace Lanrora.BaseClassLibrary.DeviceProperties
         {
             string model = "NotSet";
 
-            using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(ModelRegistryLocation1))
+            using (RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ModelRegistryLocation1))
             {
                 if (regKey != null)
                 {
@@ -33,7 +33,7 @@ namespace Lanrora.BaseClassLibrary.DeviceProperties
                 }
                 else
                 {
-                    using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(ModelRegistryLocation1))
+                    using (RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ModelRegistryLocation1))
                     {
                         if (registryKey != null)
                         {

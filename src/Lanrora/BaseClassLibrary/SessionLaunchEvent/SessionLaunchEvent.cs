@@ -235,7 +235,7 @@ namespace Lanrora.BaseClassLibrary.SessionLaunchEvent
             {
                 // The policy key is read from HKLM. A null result means the key is absent, which
                 // counts as not enabled.
-                using (var regKey = Registry.LocalMachine.OpenSubKey(RCGRegistryKey))
+                using (var regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RCGRegistryKey))
                 {
                     if (regKey != null)
                     {

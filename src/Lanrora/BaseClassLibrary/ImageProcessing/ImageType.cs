@@ -1,0 +1,7 @@
+namespace Lanrora.BaseClassLibrary.ImageProcessing
+{
+    public enum ImageType
+    {
+        Png
+    }
+}

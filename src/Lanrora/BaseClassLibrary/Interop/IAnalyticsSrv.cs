@@ -1,0 +1,7 @@
+namespace Lanrora.BaseClassLibrary.Interop
+{
+    public interface IAnalyticsSrv
+    {
+        void UpdateToken(string SRID, string eventHubEndpoint, string eventHubToken);
+    }
+}

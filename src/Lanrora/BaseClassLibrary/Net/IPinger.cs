@@ -1,0 +1,7 @@
+namespace Lanrora.BaseClassLibrary.Net
+{
+    public interface IPinger
+    {
+        bool IsReachable(string hostName);
+    }
+}
