@@ -214,12 +214,12 @@ namespace Lanrora.BaseClassLibrary.Analytics
             }
         }
         /// <summary>
-        /// A missing or unparsable registry value counts as never sent, so the event fires.
+        /// A missing registry key or value, or an unparsable one, counts as never sent, so the event fires.
         /// </summary>
         private static bool IsItTimeToTriggerGaEvent(string regKeyName)
         {
             DateTime prevTime;
-            if (DateTime.TryParse(Microsoft.Win32.Registry.GetValue(LANRORA_KEY, regKeyName, DateTime.MinValue).ToString(), out prevTime))
+            if (DateTime.TryParse(Microsoft.Win32.Registry.GetValue(LANRORA_KEY, regKeyName, DateTime.MinValue)?.ToString(), out prevTime))
             {
                 // Days counts whole elapsed days, so 23 hours after the last send gives 0 and no
                 // event; 24 hours or more gives at least 1.
