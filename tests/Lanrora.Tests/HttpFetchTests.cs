@@ -119,7 +119,7 @@ namespace Lanrora.Tests
         {
             HttpClient.DefaultProxy = new WebProxy(server.Url);
             HTTPFetch.SetConfiguration("", false, true);
-            var credentials = new FakeCredentialManager { Stored = new NetworkCredential("user", password) };
+            var credentials = new FakeCredentialManager { Stored = password == null ? null : new NetworkCredential("user", password) };
             HTTPFetch.Initialize(credentials, new FetchHttpClient());
             return credentials;
         }
@@ -136,6 +136,20 @@ namespace Lanrora.Tests
             Assert.Equal("hello", result["body"]);
             Assert.Contains("127.0.0.1", credentials.Filters);
             Assert.Empty(credentials.Prompts);
+        }
+
+        [Fact]
+        public async Task ProxyAuthenticationRequiredWithNothingStoredPromptsAndSavesTheGivenCredentials()
+        {
+            using var server = new TestServer(ProxyRequiringSecret);
+            var credentials = UseProxyAndCredentials(server, null);
+            credentials.Typed = new NetworkCredential("user", "secret");
+
+            var result = await Fetch("GET", server.Url);
+
+            Assert.Equal(200, result["statusCode"]);
+            Assert.Equal(new[] { "127.0.0.1" }, credentials.Saved);
+            Assert.Equal(ProxyAuthState.Unlocked, ProxyAuthManager.proxyAuthState);
         }
 
         [Fact]
@@ -250,6 +264,7 @@ namespace Lanrora.Tests
                 X509Certificate2 fetched = await HttpCertFetch.GetCertificate(url).WaitAsync(Limit);
 
                 Assert.Equal(certificate.Thumbprint, fetched?.Thumbprint);
+                Assert.Null(await HttpCertFetch.GetCertificate("").WaitAsync(Limit));
             }
             finally
             {
@@ -261,23 +276,27 @@ namespace Lanrora.Tests
         private sealed class FakeCredentialManager : ICredentialManager
         {
             public NetworkCredential Stored;
+            public NetworkCredential Typed;
+            public readonly List<string> Saved = new List<string>();
             public readonly List<string> Filters = new List<string>();
             public readonly List<string> Prompts = new List<string>();
 
             public NetworkCredential GetCredentialsFromUser(string browsercredentials, string browserHost, string host)
             {
                 Prompts.Add(host);
-                return null;
+                return Typed;
             }
 
             public NetworkCredential[] Find(string filter = "")
             {
                 Filters.Add(filter);
-                return new[] { Stored };
+                return Stored == null ? null : new[] { Stored };
             }
 
             public bool SaveCredentialsIntoCredMan(string target, string userName, string password)
             {
+                Saved.Add(target);
+                Stored = new NetworkCredential(userName, password);
                 return true;
             }
         }

@@ -54,7 +54,10 @@ namespace Lanrora.Tests
             {
                 Assert.Equal(Encoding.UTF8.GetBytes("  text \n"), reader.ReadToEnd());
             }
-            Assert.Empty(new ByteStreamReader(null).ReadToEnd());
+            using (var reader = new ByteStreamReader(null))
+            {
+                Assert.Empty(reader.ReadToEnd());
+            }
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace Lanrora.BaseClassLibrary.IO
 
         public void Dispose()
         {
-            inputStream.Dispose();
+            inputStream?.Dispose();
         }
     }
 }

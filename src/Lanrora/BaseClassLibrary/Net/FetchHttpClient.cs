@@ -32,11 +32,11 @@ namespace Lanrora.BaseClassLibrary.Net
         }
 
         /// <summary>
-        /// Throws NullReferenceException if called before InstantiateHttpClient or twice in a row.
+        /// Disposes the client, if there is one, and forgets it and its handler.
         /// </summary>
         public virtual void CleanUpHttpClient()
         {
-            httpClient.Dispose();
+            httpClient?.Dispose();
             // Null will ensure Garbage collector will have handle to collect handler in next cycle
             winHttpHandler = null;
             httpClient = null;

@@ -329,9 +329,7 @@ namespace Lanrora.BaseClassLibrary.Net
                             {
                                 var credentials = GetCredentials(hostUri);
                                 
-                                // Null credentials throw NullReferenceException here, which the
-                                // inner catch treats as a non-407 error and swallows.
-                                if ((string.IsNullOrWhiteSpace(credentials.UserName)) || (string.IsNullOrWhiteSpace(credentials.Password)))
+                                if ((string.IsNullOrWhiteSpace(credentials?.UserName)) || (string.IsNullOrWhiteSpace(credentials?.Password)))
                                 {
                                     throw ex;
                                 }
