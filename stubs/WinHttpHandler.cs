@@ -59,11 +59,6 @@ namespace System.Net.Http
             }
         }
 
-        protected override HttpResponseMessage Send(HttpRequestMessage request, CancellationToken cancellationToken)
-        {
-            throw new NotSupportedException("WinHttpHandler only sends asynchronously.");
-        }
-
         protected override void Dispose(bool disposing)
         {
             if (disposing)

@@ -30,22 +30,15 @@ namespace Analytics
 
         public int LogEventWithProperties(string category, string action, string label, int value, AnalyticsProperty[] properties, int propertyCount, bool isCustomEvent)
         {
-            try
+            JObject analyticsEvent = NewEvent(category, action, label, value);
+            JObject eventProperties = new JObject();
+            foreach (AnalyticsProperty property in properties.Take(propertyCount))
             {
-                JObject analyticsEvent = NewEvent(category, action, label, value);
-                JObject eventProperties = new JObject();
-                foreach (AnalyticsProperty property in properties.Take(propertyCount))
-                {
-                    eventProperties[property.propertyName] = property.propertyValue;
-                }
-                analyticsEvent["properties"] = eventProperties;
-                analyticsEvent[nameof(isCustomEvent)] = isCustomEvent;
-                return Append(analyticsEvent);
+                eventProperties[property.propertyName] = property.propertyValue;
             }
-            catch (Exception)
-            {
-                return 0;
-            }
+            analyticsEvent["properties"] = eventProperties;
+            analyticsEvent[nameof(isCustomEvent)] = isCustomEvent;
+            return Append(analyticsEvent);
         }
 
         private static JObject NewEvent(string category, string action, string label, int value)

@@ -10,11 +10,7 @@ namespace SentryCrashReportingHelper
     {
         public enum BreadcrumbLevel
         {
-            Debug,
-            Info,
-            Warning,
-            Error,
-            Critical
+            Error
         }
 
         public static void AddBreadCrumb(string message, string category, BreadcrumbLevel level)
