@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml.Serialization;
 using Lanrora.BaseClassLibrary.Collections.Generic;
 using Lanrora.BaseClassLibrary.Net;
@@ -45,6 +46,7 @@ namespace Lanrora.Tests
             Assert.Equal(new[] { 1, 3 }, IEnumerableEx.Except(numbers, 2));
             Assert.Equal(new[] { 2, 2 }, numbers.ExceptWhere(n => n % 2 == 1));
             Assert.Equal(new[] { 1, 2, 3 }, numbers.Distinct((x, y) => x == y));
+            Assert.Equal(new[] { "a", "b" }, new[] { new StringBuilder("a"), new StringBuilder("a"), new StringBuilder("b") }.Distinct((x, y) => x.ToString() == y.ToString()).Select(x => x.ToString()));
             Assert.True(numbers.ContainsAny(new[] { 9, 3 }));
             Assert.False(numbers.ContainsAny(new int[0]));
             Assert.True(new[] { "A" }.ContainsAny(new[] { "a" }, StringComparer.OrdinalIgnoreCase));

@@ -136,6 +136,36 @@ namespace Lanrora.Tests
             Assert.Equal("hello", result["body"]);
             Assert.Contains("127.0.0.1", credentials.Filters);
             Assert.Empty(credentials.Prompts);
+            Assert.Single(server.Requests, r => ProxyRequiringSecret(r) == 200);
+        }
+
+        [Fact]
+        public async Task ProxyRetryKeepsTheSuppliedClientCertificate()
+        {
+            using var server = new TestServer(ProxyRequiringSecret);
+            UseProxyAndCredentials(server, "secret");
+            using ECDsa key = ECDsa.Create();
+            using X509Certificate2 certificate = new CertificateRequest("CN=lanrora-client", key, HashAlgorithmName.SHA256).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            var client = new CertificateRecordingClient();
+
+            var result = await HTTPFetch.Fetch(new FetchParams { Method = "GET", Url = server.Url, IncludeClientCertificate = true, ClientCertificate = certificate }, client).WaitAsync(Limit);
+
+            Assert.Equal(200, result["statusCode"]);
+            Assert.Equal(new[] { certificate, certificate }, client.Sent);
+        }
+
+        /// <summary>
+        /// Notes the client certificate that the handler holds at each send.
+        /// </summary>
+        private sealed class CertificateRecordingClient : FetchHttpClient
+        {
+            public readonly List<X509Certificate2> Sent = new List<X509Certificate2>();
+
+            public override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request)
+            {
+                Sent.Add(winHttpHandler.ClientCertificates.Count > 0 ? winHttpHandler.ClientCertificates[0] : null);
+                return base.SendAsync(request);
+            }
         }
 
         [Fact]

@@ -80,6 +80,17 @@ namespace Lanrora.Tests
         }
 
         [Fact]
+        public void AGateKeeperLeftToTheFinalizerDoesNotCrashTheProcess()
+        {
+            var thread = new Thread(() => new GateKeeper("lanrora-test-" + Guid.NewGuid().ToString("N")));
+            thread.Start();
+            thread.Join();
+
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        [Fact]
         public void PathExFindsInvalidCharacters()
         {
             Assert.True(PathEx.ContainsInvalidPathChars("a\0b"));
@@ -108,6 +119,24 @@ namespace Lanrora.Tests
             {
                 Assert.Equal(ImageFormat.Png, image.RawFormat);
                 Assert.Equal(new Size(256, 150), image.Size);
+            }
+        }
+
+        [Fact]
+        public void ATallPngBecomesAnIcon256High()
+        {
+            string png = Path.Combine(folder, "tall.png");
+            using (var bitmap = new Bitmap(100, 200))
+            {
+                bitmap.Save(png, ImageFormat.Png);
+            }
+
+            byte[] icon = File.ReadAllBytes(new ImageToIconConverter().Convert(png));
+
+            Assert.Equal(new byte[] { 128, 0 }, icon.Skip(6).Take(2));
+            using (var image = Image.FromStream(new MemoryStream(icon, 22, icon.Length - 22)))
+            {
+                Assert.Equal(new Size(128, 256), image.Size);
             }
         }
 

@@ -1,5 +1,3 @@
-using System;
-
 namespace Lanrora.BaseClassLibrary
 {
     public static class StringEx
@@ -17,15 +15,6 @@ namespace Lanrora.BaseClassLibrary
                 length++;
             }
             return a.Substring(0, length);
-        }
-
-        /// <summary>
-        /// What follows the first occurrence of part in text, or "" when it does not occur.
-        /// </summary>
-        public static string SubstringAfter(string text, string part)
-        {
-            int index = text.IndexOf(part, StringComparison.Ordinal);
-            return index < 0 ? string.Empty : text.Substring(index + part.Length);
         }
     }
 }

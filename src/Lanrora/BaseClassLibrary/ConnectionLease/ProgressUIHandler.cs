@@ -20,7 +20,7 @@ namespace Lanrora.BaseClassLibrary.ConnectionLease
         public ProgressUIHandler(TimeSpan t)
         {
             // Timer.Enabled starts it at once; the default AutoReset makes it fire again every
-            // interval until unhooked.
+            // interval until RaiseEvent disposes it.
             timer = new Timer(t.TotalMilliseconds);
             timer.Elapsed += Timer_Elapsed;
             timer.Enabled = true;
@@ -39,9 +39,10 @@ namespace Lanrora.BaseClassLibrary.ConnectionLease
             }
             else
             {
-                // Any state other than InProgress detaches the timeout handler, so no later
-                // Timeout follows completion or an earlier Timeout.
+                // Any state other than InProgress detaches the timeout handler and disposes the
+                // timer, so no later Timeout follows completion or an earlier Timeout.
                 timer.Elapsed -= Timer_Elapsed;
+                timer.Dispose();
             }
             // Throws if nobody has subscribed, since the event is invoked without a null check.
             OnCLResolutionEvent(this, args);

@@ -50,10 +50,14 @@ namespace Lanrora.BaseClassLibrary.DeviceProperties
         {
             // Takes a device context for the whole screen and returns the ratio of the two
             // vertical resolution capabilities it reports.
-            IntPtr hdc = Graphics.FromHwnd(IntPtr.Zero).GetHdc();
-            int physicalHeight = GetDeviceCaps(hdc, VERTRES);
-            int logicalheight = GetDeviceCaps(hdc, PHYSRES);
-            return (double)logicalheight / (double)physicalHeight;
+            using (Graphics graphics = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                IntPtr hdc = graphics.GetHdc();
+                int physicalHeight = GetDeviceCaps(hdc, VERTRES);
+                int logicalheight = GetDeviceCaps(hdc, PHYSRES);
+                graphics.ReleaseHdc(hdc);
+                return (double)logicalheight / (double)physicalHeight;
+            }
         }
 
         /// <summary>

@@ -25,9 +25,12 @@ namespace Lanrora.BaseClassLibrary.IO
             }
         }
 
+        /// <summary>
+        /// The finalizer thread does not own the mutex, so it only closes the handle; the mutex is
+        /// abandoned when the thread that acquired it ends.
+        /// </summary>
         ~GateKeeper()
         {
-            mutex.ReleaseMutex();
             mutex.Dispose();
         }
 

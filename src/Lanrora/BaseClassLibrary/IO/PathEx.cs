@@ -27,8 +27,8 @@ namespace Lanrora.BaseClassLibrary.IO
         }
 
         /// <summary>
-        /// Returns the part of toPath after the prefix it shares with fromDirectory; for example
-        /// from C:\a and C:\a\b\c.txt it gives b\c.txt.
+        /// Returns toPath relative to fromDirectory, whole folder names compared; for example from
+        /// C:\a and C:\a\b\c.txt it gives b\c.txt, and from C:\a\b and C:\a\c.txt ..\c.txt.
         /// </summary>
         public static string RelativeTo(string fromDirectory, string toPath)
         {
@@ -45,7 +45,7 @@ namespace Lanrora.BaseClassLibrary.IO
             string commonPath = StringEx.LongestCommonInvariantPrefix(actualPath, wantedPath, true);
             // An empty common prefix means the paths share no root, so there is no relative path.
             if (commonPath != "")
-                return StringEx.SubstringAfter(actualPath, commonPath).TrimStart(DirectorySeparatorChar);
+                return GetRelativePath(wantedPath, actualPath);
             else
                 throw new ArgumentException("There is no relative path between " + fromDirectory + " and " + toPath);
         }

@@ -9,7 +9,7 @@ namespace Lanrora.BaseClassLibrary.ImageProcessing
     public class ImageToIconConverter : IImageToIconConverter
     {
         /// <summary>
-        /// Output icons are always 256 pixels wide.
+        /// Output icons are 256 pixels on their longer side, the most that an icon entry records.
         /// </summary>
         private const int ICO_SIZE = 256;
         
@@ -80,10 +80,10 @@ namespace Lanrora.BaseClassLibrary.ImageProcessing
 
         private static void IcoFromPng(Bitmap bitmap, string outputPath)
         {
-            int destWidth = ICO_SIZE;
-            // Height keeps the aspect ratio, rounded up; for example a 512x300 image becomes
-            // 256x150.
-            int destHeight = (int)Math.Ceiling((double)bitmap.Height / bitmap.Width * ICO_SIZE);
+            // The shorter side keeps the aspect ratio, rounded up; for example a 512x300 image
+            // becomes 256x150, and a 300x512 one 150x256.
+            int destWidth = Math.Min(ICO_SIZE, (int)Math.Ceiling((double)bitmap.Width / bitmap.Height * ICO_SIZE));
+            int destHeight = Math.Min(ICO_SIZE, (int)Math.Ceiling((double)bitmap.Height / bitmap.Width * ICO_SIZE));
             using (var resizedBitmap = new Bitmap(bitmap, new Size(destWidth, destHeight)))
             using (var memoryStream = new MemoryStream())
             {
@@ -97,9 +97,8 @@ namespace Lanrora.BaseClassLibrary.ImageProcessing
         /// </summary>
         private static void IcoFromBitmapStream(MemoryStream memoryStream, int width, int height, string outputPath)
         {
-            // OpenWrite does not truncate, so a longer existing file keeps trailing bytes past the
-            // new icon.
-            using (var stream = File.OpenWrite(outputPath))
+            // Create truncates an existing file, so no old bytes follow the new icon.
+            using (var stream = File.Create(outputPath))
             using (var writer = new BinaryWriter(stream))
             {
                 // ICONDIR
@@ -109,8 +108,8 @@ namespace Lanrora.BaseClassLibrary.ImageProcessing
                 writer.Write((short)1);  // Count: no of icons embeded
 
                 // ICONDIRENTRY
+                // A side of 256 is written as 0, which the format reads as 256.
                 writer.Write((byte)width);
-                // Heights of 256 or more wrap modulo 256 when cast to a byte.
                 writer.Write((byte)height);
                 writer.Write((byte)0);  // colorCount, can be 0 if bit depth is 8 or more
                 writer.Write((byte)0);  // Reserved. Must always be 0

@@ -188,7 +188,7 @@ namespace Lanrora.BaseClassLibrary.Net
                     }
                     catch (FormatException)
                     {
-
+                        Tracer.BaseClassLibrary.Error("HTTPFetch.AddHeaders - Dropping header {0}, its value does not parse", entry.Key);
                     }
                 }
             }
@@ -335,7 +335,11 @@ namespace Lanrora.BaseClassLibrary.Net
                                 }
 
                                 httpClient.CleanUpHttpClient();
-                                httpClient.InstantiateHttpClient(credentials, ProxyEnabled, IsUnifiedAuthenticationEnabled, false);
+                                httpClient.InstantiateHttpClient(credentials, ProxyEnabled, IsUnifiedAuthenticationEnabled, fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate == null);
+                                if (fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate != null)
+                                {
+                                    httpClient.SetClientCertificate(fetchParams.ClientCertificate);
+                                }
                                 // Clones the request, because an HttpRequestMessage cannot be sent
                                 // twice.
                                 HttpRequestMessage requestMessageClone = CloneRequestMessage(requestMessage);
@@ -371,20 +375,28 @@ namespace Lanrora.BaseClassLibrary.Net
                         }
 
                         // This part of the code can be called only if all scenario are valid and retry execution with available proxy credentials.
-                        httpClient.CleanUpHttpClient();
-                        httpClient.InstantiateHttpClient(GetCredentials(hostUri), ProxyEnabled, IsUnifiedAuthenticationEnabled, false);
-                        HttpRequestMessage requestMessageClone1 = CloneRequestMessage(requestMessage);
-
-                        if (ExternalAccessHosts.Any(host => host.Equals(hostUri.Host, StringComparison.OrdinalIgnoreCase)))
+                        // It runs only when the retry above gave no response.
+                        if (Response == null)
                         {
-                            using (var tokenSource = new CancellationTokenSource(HTTPRequestTimeout))
+                            httpClient.CleanUpHttpClient();
+                            httpClient.InstantiateHttpClient(GetCredentials(hostUri), ProxyEnabled, IsUnifiedAuthenticationEnabled, fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate == null);
+                            if (fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate != null)
                             {
-                                Response = await httpClient.SendAsync(requestMessageClone1, tokenSource.Token);
+                                httpClient.SetClientCertificate(fetchParams.ClientCertificate);
                             }
-                        }
-                        else
-                        {
-                            Response = await httpClient.SendAsync(requestMessageClone1);
+                            HttpRequestMessage requestMessageClone1 = CloneRequestMessage(requestMessage);
+
+                            if (ExternalAccessHosts.Any(host => host.Equals(hostUri.Host, StringComparison.OrdinalIgnoreCase)))
+                            {
+                                using (var tokenSource = new CancellationTokenSource(HTTPRequestTimeout))
+                                {
+                                    Response = await httpClient.SendAsync(requestMessageClone1, tokenSource.Token);
+                                }
+                            }
+                            else
+                            {
+                                Response = await httpClient.SendAsync(requestMessageClone1);
+                            }
                         }
                     }
                     else
@@ -523,7 +535,7 @@ namespace Lanrora.BaseClassLibrary.Net
 
         /// <summary>
         /// The caller owns the returned stream and must dispose it to release the response. Returns
-        /// null for non-200 statuses or errors.
+        /// null for non-200 statuses, whose response is disposed here, or errors.
         /// </summary>
         public static Stream SendSimpleRequestWithStreamResponse(HttpWebRequest webRequest)
         {
@@ -535,6 +547,7 @@ namespace Lanrora.BaseClassLibrary.Net
                 {
                     return webResponse.GetResponseStream();
                 }
+                webResponse.Dispose();
             }
             catch (Exception e)
             {

@@ -26,8 +26,8 @@ namespace Lanrora.BaseClassLibrary.Net
             // https://docs.microsoft.com/en-us/windows/win32/api/iphlpapi/nf-iphlpapi-getbestinterfaceex
             try
             {
-                var searcher = new ManagementClass("Win32_NetworkAdapterConfiguration");
-                var instances = searcher.GetInstances();
+                using var searcher = new ManagementClass("Win32_NetworkAdapterConfiguration");
+                using var instances = searcher.GetInstances();
                 // uint.MaxValue marks "no interface found" and skips the adapter scan.
                 uint interfaceIndex = uint.MaxValue;
 

@@ -27,6 +27,10 @@ namespace Lanrora.BaseClassLibrary.Shims
 		/// component before it has registered.
 		/// </summary>
 		public const int ReceiverRegistrationWaitTimeOut = 10000;
+		/// <summary>
+		/// ERROR_FUNCTION_FAILED, what DomainChangePassword gives when the native call throws.
+		/// </summary>
+		public const uint ErrorFunctionFailed = 1627;
 	
 		public static void ExecutePostReceiverRegistrationAsync(Action action) 
 		{
@@ -35,11 +39,11 @@ namespace Lanrora.BaseClassLibrary.Shims
 				if (PerfImprovementEnabled) 
 				{
 						// Fire and forget: the caller returns at once, and an exception inside the
-						// task is not caught by the surrounding try, so it is never logged here.
+						// task is logged by the continuation, since the surrounding try never sees it.
 						_ = Task.Run(() => {
 							AppReceiverShimsWrapper.ReceiverRegisteredEvent.Wait(ReceiverRegistrationWaitTimeOut);
 							action?.Invoke();
-						});
+						}).ContinueWith(t => Tracer.Misc.Error("Exception in ExecutePostReceiverRegistrationAsync. Error message : " + t.Exception?.ToString()), TaskContinuationOptions.OnlyOnFaulted);
 				}
 					else 
 					{
@@ -226,14 +230,14 @@ namespace Lanrora.BaseClassLibrary.Shims
 		}
 					
 		/// <summary>
-		/// Returns 0 when the call throws, which is indistinguishable from a native result of 0.
+		/// Returns ErrorFunctionFailed when the call throws, since 0 would read as success.
 		/// </summary>
 		public static uint DomainChangePassword(string userName, string domainName, string oldPassword, string newPassword)
 		{
-			return ExecutePostReceiverRegistrationSync<uint>(() =>
+			return ExecutePostReceiverRegistrationSync<uint?>(() =>
 			{
 				return AppReceiverShimsWrapper.DomainChangePassword(userName, domainName, oldPassword, newPassword);
-			});
+			}) ?? ErrorFunctionFailed;
 		}
 		
 		/// <summary>

@@ -56,10 +56,10 @@ namespace Lanrora.BaseClassLibrary.UserActivityMonitor
         {
             if (userActivityDetected)
             {
-                onActivity?.Invoke(this, e);
-                // Cleared after the handler runs, so input arriving while the handler executes is
-                // also cleared and not reported on the next tick.
+                // Cleared before the handler runs, so input arriving while the handler executes is
+                // reported on the next tick.
                 userActivityDetected = false;
+                onActivity?.Invoke(this, e);
             }
         }
 
@@ -67,13 +67,13 @@ namespace Lanrora.BaseClassLibrary.UserActivityMonitor
         {
             if (inactivityTimeoutSupport)
             {
-                // Returns early when the timer never started. The timer itself is left enabled, so
-                // ticks keep firing after the hooks are disposed.
+                // Returns early when the timer never started; Start enables it again.
                 if (!activityMonitorTimer.Enabled)
                 {
                     return;
                 }
 
+                activityMonitorTimer.Enabled = false;
                 keyboard?.Dispose();
                 mouse?.Dispose();
             }

@@ -22,8 +22,7 @@ namespace Lanrora.BaseClassLibrary.Collections.Generic
         /// <returns></returns>
         public static IEnumerable<T> Distinct<T>(this IEnumerable<T> sequence, Func<T, T, bool> comparer)
         {
-            // Distinct groups by GetHashCode before calling the delegate, so items the delegate
-            // thinks equal but whose hashes differ are both kept.
+            // Every item hashes alike, so Distinct asks the delegate about each pair.
             return sequence.Distinct(new ComparerObject<T>(comparer));
         }
 
@@ -157,15 +156,10 @@ namespace Lanrora.BaseClassLibrary.Collections.Generic
             }
 
             /// <summary>
-            /// Uses the type's own hash, so the delegate given to Distinct must agree with it for
-            /// duplicates to be found.
+            /// One hash for all, since no hash can be derived from the delegate; Equals decides.
             /// </summary>
             public int GetHashCode(T obj)
             {
-                if (obj != null)
-                {
-                    return obj.GetHashCode();
-                }
                 return 0;
             }
         }
