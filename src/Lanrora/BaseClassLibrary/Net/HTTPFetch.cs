@@ -240,15 +240,7 @@ namespace Lanrora.BaseClassLibrary.Net
             }
 
             Uri hostUri = new Uri(fetchParams.Url);
-            // Automatic certificate selection is turned on only when a certificate is wanted but
-            // none was supplied.
-            httpClient.InstantiateHttpClient(CredentialCache.DefaultNetworkCredentials, ProxyEnabled, IsUnifiedAuthenticationEnabled, fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate == null);
-            // Must follow InstantiateHttpClient, since SetClientCertificate writes to the handler
-            // it creates.
-            if (fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate != null)
-            {
-                httpClient.SetClientCertificate(fetchParams.ClientCertificate);
-            }
+            InstantiateHttpClient(httpClient, CredentialCache.DefaultNetworkCredentials, fetchParams);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, fetchParams.Url);
             int statusCode = 0;
             Dictionary<string, string> responseHeaderDictionary = null;
@@ -335,11 +327,7 @@ namespace Lanrora.BaseClassLibrary.Net
                                 }
 
                                 httpClient.CleanUpHttpClient();
-                                httpClient.InstantiateHttpClient(credentials, ProxyEnabled, IsUnifiedAuthenticationEnabled, fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate == null);
-                                if (fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate != null)
-                                {
-                                    httpClient.SetClientCertificate(fetchParams.ClientCertificate);
-                                }
+                                InstantiateHttpClient(httpClient, credentials, fetchParams);
                                 // Clones the request, because an HttpRequestMessage cannot be sent
                                 // twice.
                                 HttpRequestMessage requestMessageClone = CloneRequestMessage(requestMessage);
@@ -379,11 +367,7 @@ namespace Lanrora.BaseClassLibrary.Net
                         if (Response == null)
                         {
                             httpClient.CleanUpHttpClient();
-                            httpClient.InstantiateHttpClient(GetCredentials(hostUri), ProxyEnabled, IsUnifiedAuthenticationEnabled, fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate == null);
-                            if (fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate != null)
-                            {
-                                httpClient.SetClientCertificate(fetchParams.ClientCertificate);
-                            }
+                            InstantiateHttpClient(httpClient, GetCredentials(hostUri), fetchParams);
                             HttpRequestMessage requestMessageClone1 = CloneRequestMessage(requestMessage);
 
                             if (ExternalAccessHosts.Any(host => host.Equals(hostUri.Host, StringComparison.OrdinalIgnoreCase)))
@@ -463,6 +447,23 @@ namespace Lanrora.BaseClassLibrary.Net
                 { HTTPFetchConstants.Body, bodyData },
                 { HTTPFetchConstants.Headers, responseHeaderDictionary }
             };
+        }
+
+        /// <summary>
+        /// Builds the client with these credentials and the request's client certificate, on the
+        /// first attempt and on each proxy retry alike.
+        /// </summary>
+        private static void InstantiateHttpClient(FetchHttpClientBase httpClient, ICredentials credentials, FetchParams fetchParams)
+        {
+            // Automatic certificate selection is turned on only when a certificate is wanted but
+            // none was supplied.
+            httpClient.InstantiateHttpClient(credentials, ProxyEnabled, IsUnifiedAuthenticationEnabled, fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate == null);
+            // Must follow InstantiateHttpClient, since SetClientCertificate writes to the handler
+            // it creates.
+            if (fetchParams.IncludeClientCertificate && fetchParams.ClientCertificate != null)
+            {
+                httpClient.SetClientCertificate(fetchParams.ClientCertificate);
+            }
         }
 
         /// <summary>
