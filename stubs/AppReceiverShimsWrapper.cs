@@ -226,7 +226,7 @@ namespace Lanrora.BaseClassLibrary.Shims
         }
 
         public static void ConfigureCR(string URL, int option, int windowHandle, string preservedRequestID, bool showHiddenAccounts) => Record(nameof(ConfigureCR), URL, option, windowHandle, preservedRequestID, showHiddenAccounts);
-        public static void TrustAccount(string accIdll, bool option) => Record(nameof(TrustAccount), accIdll, option);
+        public static void TrustAccount(string accId, bool option) => Record(nameof(TrustAccount), accId, option);
         public static void GetPrimaryStore(StringBuilder primaryStoreID, int size) => Record(nameof(GetPrimaryStore), primaryStoreID, size);
         public static void ConfigureCustomPortalFromAccountConfig(string storeUrl) => Record(nameof(ConfigureCustomPortalFromAccountConfig), storeUrl);
         public static void ConfigureOnPremStoreFromAccountConfig(string roamingAccountsXML, string roamingAccountsUrl) => Record(nameof(ConfigureOnPremStoreFromAccountConfig), roamingAccountsXML, roamingAccountsUrl);

@@ -48,39 +48,39 @@ namespace Shared
         {
             if (e is UrlNavigationStartedEventArgs)
             {
-                var _currentEvent = e as UrlNavigationStartedEventArgs;
+                var currentEvent = e as UrlNavigationStartedEventArgs;
 
                 /*_navigationIdToUrlMap can already contain the _navigationId if the galretia launch URL begins with 200. 
                 It begins with 200 if it needs SAML/SecLock authentication and initial path is already setup.*/
-                if (_navigationIdToUrlMap.ContainsKey(_currentEvent.NavigationId))
+                if (_navigationIdToUrlMap.ContainsKey(currentEvent.NavigationId))
                 {
                     // A new start under an id that is still open ends the URL started before it,
                     // at this start's time. Example: id 5 starts A at 10 s, then B at 12.5 s, so A
                     // spans 10 to 12.5 s. This must run before the id is remapped below.
-                    string url = _navigationIdToUrlMap[_currentEvent.NavigationId];
+                    string url = _navigationIdToUrlMap[currentEvent.NavigationId];
                     if (_eventsMap.ContainsKey(url + "UrlNavigationStarted"))
                     {
                         _timeTakenToNavigateUrls[url] = Tuple.Create(_eventsMap[url + "UrlNavigationStarted"],
-                            _currentEvent.EventDateTime);
+                            currentEvent.EventDateTime);
                     }
                 }
 
                 // A repeat start of the same URL replaces its earlier start time.
-                _eventsMap[_currentEvent.Url + "UrlNavigationStarted"] = _currentEvent.EventDateTime;
-                _navigationIdToUrlMap[_currentEvent.NavigationId] = _currentEvent.Url;
+                _eventsMap[currentEvent.Url + "UrlNavigationStarted"] = currentEvent.EventDateTime;
+                _navigationIdToUrlMap[currentEvent.NavigationId] = currentEvent.Url;
             }
             else if (e is UrlNavigationFinishedEventArgs)
             {
-                var _currentEvent = e as UrlNavigationFinishedEventArgs;
+                var currentEvent = e as UrlNavigationFinishedEventArgs;
 
                 // A finish for an unknown id, or for a URL with no recorded start, is dropped.
-                if (_navigationIdToUrlMap.ContainsKey(_currentEvent.NavigationId) &&
-                    _eventsMap.ContainsKey(_currentEvent.Url + "UrlNavigationStarted"))
+                if (_navigationIdToUrlMap.ContainsKey(currentEvent.NavigationId) &&
+                    _eventsMap.ContainsKey(currentEvent.Url + "UrlNavigationStarted"))
                 {
-                    _timeTakenToNavigateUrls[_currentEvent.Url] = Tuple.Create(
-                        _eventsMap[_currentEvent.Url + "UrlNavigationStarted"], _currentEvent.EventDateTime);
+                    _timeTakenToNavigateUrls[currentEvent.Url] = Tuple.Create(
+                        _eventsMap[currentEvent.Url + "UrlNavigationStarted"], currentEvent.EventDateTime);
 
-                    _navigationIdToUrlMap.Remove(_currentEvent.NavigationId);
+                    _navigationIdToUrlMap.Remove(currentEvent.NavigationId);
                 }
             }
             //Note: These events can occur multiple times in MCPS. Consider only the earliest time.
@@ -200,7 +200,7 @@ namespace Shared
                 {
                     var urlsIdleResult = CalculateIdleTimeAndUrlsWithHighIdleTime();
                     // Each field is 0 when its start or end event was not recorded.
-                    LoginNeededActionLabel _loginNeededActionLabel = new LoginNeededActionLabel
+                    LoginNeededActionLabel loginNeededActionLabel = new LoginNeededActionLabel
                     {
                         IsFTU = true,
                         TimeToShowAddAccountWindow = CalculateTimeTakenBetweenEvents("OnApplicationStart", "AddAccountWindowDisplayed").TotalSeconds,
@@ -219,7 +219,7 @@ namespace Shared
                     PerformanceInstrumentation.Instance.GalretiaAnalytics.LogEventWithProperties(
                         CtxAnalyticsConst.CATEGORY_PERFORMANCE,
                         CtxAnalyticsConst.ACTION_CWA_FTU,
-                        Newtonsoft.Json.JsonConvert.SerializeObject(_loginNeededActionLabel),
+                        Newtonsoft.Json.JsonConvert.SerializeObject(loginNeededActionLabel),
                         1,
                         analyticsProperties,
                         analyticsProperties.Length,

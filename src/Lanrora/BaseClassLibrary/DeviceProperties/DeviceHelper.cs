@@ -12,7 +12,7 @@ namespace Lanrora.BaseClassLibrary.DeviceProperties
         public const string ModelRegistryLocation1 = @"SYSTEM\CurrentControlSet\Control\SystemInformation";
         public const string SystemProductName = "SystemProductName";
         private const int VERTRES = 10;
-        private const int PHYSRES = 117;
+        private const int DESKTOPVERTRES = 117;
 
         [DllImport("gdi32.dll")]
         private static extern int GetDeviceCaps(IntPtr hdc, int nIndex);
@@ -53,10 +53,10 @@ namespace Lanrora.BaseClassLibrary.DeviceProperties
             using (Graphics graphics = Graphics.FromHwnd(IntPtr.Zero))
             {
                 IntPtr hdc = graphics.GetHdc();
-                int physicalHeight = GetDeviceCaps(hdc, VERTRES);
-                int logicalheight = GetDeviceCaps(hdc, PHYSRES);
+                int logicalHeight = GetDeviceCaps(hdc, VERTRES);
+                int physicalHeight = GetDeviceCaps(hdc, DESKTOPVERTRES);
                 graphics.ReleaseHdc(hdc);
-                return (double)logicalheight / (double)physicalHeight;
+                return (double)physicalHeight / logicalHeight;
             }
         }
 

@@ -368,18 +368,18 @@ namespace Lanrora.BaseClassLibrary.Net
                         {
                             httpClient.CleanUpHttpClient();
                             InstantiateHttpClient(httpClient, GetCredentials(hostUri), fetchParams);
-                            HttpRequestMessage requestMessageClone1 = CloneRequestMessage(requestMessage);
+                            HttpRequestMessage finalRequestMessageClone = CloneRequestMessage(requestMessage);
 
                             if (ExternalAccessHosts.Any(host => host.Equals(hostUri.Host, StringComparison.OrdinalIgnoreCase)))
                             {
                                 using (var tokenSource = new CancellationTokenSource(HTTPRequestTimeout))
                                 {
-                                    Response = await httpClient.SendAsync(requestMessageClone1, tokenSource.Token);
+                                    Response = await httpClient.SendAsync(finalRequestMessageClone, tokenSource.Token);
                                 }
                             }
                             else
                             {
-                                Response = await httpClient.SendAsync(requestMessageClone1);
+                                Response = await httpClient.SendAsync(finalRequestMessageClone);
                             }
                         }
                     }

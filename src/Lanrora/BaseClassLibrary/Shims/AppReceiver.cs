@@ -127,11 +127,11 @@ namespace Lanrora.BaseClassLibrary.Shims
 			
         }
 
-        public static void TrustAccount(String accIdll, bool option)
+        public static void TrustAccount(String accId, bool option)
         {
 			ExecutePostReceiverRegistrationAsync(() =>
 			{
-				AppReceiverShimsWrapper.TrustAccount(accIdll, option);
+				AppReceiverShimsWrapper.TrustAccount(accId, option);
 			});
 		}
 		
