@@ -84,7 +84,7 @@ namespace Lanrora.BaseClassLibrary.ConnectionLease
                 {
                     if (progressUIHandler.ContainsKey(id))
                     {
-                        Tracer.BaseClassLibrary.Trace($"In SetCLSessionId for LaunchBoxId - {id} and CLSession id - {clsessionId.ToString()}");
+                        Tracer.BaseClassLibrary.Trace($"In SetCLSessionId for LaunchBoxId - {id} and CLSession id - {clsessionId}");
                         // Get takes the same lock again, which is allowed because Monitor locks
                         // are reentrant on one thread.
                         Tuple<ProgressUIHandler, long> duple = new Tuple<ProgressUIHandler, long>(Get(id), clsessionId);

@@ -25,7 +25,7 @@ namespace Lanrora.BaseClassLibrary.IO
             var file = _file.ReadAllBytes(filePath);
             string fileContent = Convert.ToBase64String(file);
             // The MIME type is always image/png, whatever type the stored file has.
-            return $@"data:{"image/png"};base64,{fileContent}".ToString();
+            return $"data:image/png;base64,{fileContent}";
         }
 
         public string GetStashedFilePath(string fileId, string type, string directory)

@@ -46,7 +46,7 @@ namespace Lanrora.BaseClassLibrary.Net
                     {
                         var ipenabled = (bool)instance["IPEnabled"];
 
-                        if (ipenabled == true)
+                        if (ipenabled)
                         {
                             if (interfaceIndex == (uint)instance["InterfaceIndex"])
                             {

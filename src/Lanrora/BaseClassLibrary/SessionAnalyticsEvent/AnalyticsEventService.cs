@@ -143,7 +143,7 @@ namespace Lanrora.BaseClassLibrary.SessionAnalyticsEvent
                 Tracer.Launch.Trace("CAS Event: " + string.Join(", ", casEventProps.Select(p => $"{p.Key} : {p.Value}")));
                 // Success means the analytics call returned exactly 1. Any exception along the way
                 // is logged and reported as false.
-                bool result = analytics.LogEventWithProperties("App.SaaS", "Launch", string.Empty, 1,
+                bool result = analytics.LogEventWithProperties(SaasAnalyticsConstant.Category, SaasAnalyticsConstant.Action, string.Empty, 1,
                     casEventProperties, casEventProperties.Length, true) == 1;
 
                 return result;
