@@ -292,17 +292,7 @@ namespace Lanrora.BaseClassLibrary.Net
 
                 try
                 {
-                    if (ExternalAccessHosts.Any(host => host.Equals(hostUri.Host, StringComparison.OrdinalIgnoreCase)))
-                    {
-                        using (var tokenSource = new CancellationTokenSource(HTTPRequestTimeout))
-                        {
-                            Response = await httpClient.SendAsync(requestMessage, tokenSource.Token);
-                        }
-                    }
-                    else
-                    {
-                        Response = await httpClient.SendAsync(requestMessage);
-                    }
+                    Response = await SendWithTimeoutAsync(httpClient, requestMessage, hostUri);
                 }
                 catch (Exception ex)
                 {
@@ -332,17 +322,7 @@ namespace Lanrora.BaseClassLibrary.Net
                                 // twice.
                                 HttpRequestMessage requestMessageClone = CloneRequestMessage(requestMessage);
 
-                                if (ExternalAccessHosts.Any(host => host.Equals(hostUri.Host, StringComparison.OrdinalIgnoreCase)))
-                                {
-                                    using (var tokenSource = new CancellationTokenSource(HTTPRequestTimeout))
-                                    {
-                                        Response = await httpClient.SendAsync(requestMessageClone, tokenSource.Token);
-                                    }
-                                }
-                                else
-                                {
-                                    Response = await httpClient.SendAsync(requestMessageClone);
-                                }
+                                Response = await SendWithTimeoutAsync(httpClient, requestMessageClone, hostUri);
                                 _ProxyAuthManager.SetProxyAuthState(ProxyAuthState.Unlocked);
                             }
                             catch (Exception proxyEx)
@@ -370,17 +350,7 @@ namespace Lanrora.BaseClassLibrary.Net
                             InstantiateHttpClient(httpClient, GetCredentials(hostUri), fetchParams);
                             HttpRequestMessage finalRequestMessageClone = CloneRequestMessage(requestMessage);
 
-                            if (ExternalAccessHosts.Any(host => host.Equals(hostUri.Host, StringComparison.OrdinalIgnoreCase)))
-                            {
-                                using (var tokenSource = new CancellationTokenSource(HTTPRequestTimeout))
-                                {
-                                    Response = await httpClient.SendAsync(finalRequestMessageClone, tokenSource.Token);
-                                }
-                            }
-                            else
-                            {
-                                Response = await httpClient.SendAsync(finalRequestMessageClone);
-                            }
+                            Response = await SendWithTimeoutAsync(httpClient, finalRequestMessageClone, hostUri);
                         }
                     }
                     else
@@ -464,6 +434,22 @@ namespace Lanrora.BaseClassLibrary.Net
             {
                 httpClient.SetClientCertificate(fetchParams.ClientCertificate);
             }
+        }
+
+        /// <summary>
+        /// Sends the request, cancelled after HTTPRequestTimeout when the host is one of
+        /// ExternalAccessHosts; the first attempt and both proxy retries send through here.
+        /// </summary>
+        private static async Task<HttpResponseMessage> SendWithTimeoutAsync(FetchHttpClientBase httpClient, HttpRequestMessage requestMessage, Uri hostUri)
+        {
+            if (ExternalAccessHosts.Any(host => host.Equals(hostUri.Host, StringComparison.OrdinalIgnoreCase)))
+            {
+                using (var tokenSource = new CancellationTokenSource(HTTPRequestTimeout))
+                {
+                    return await httpClient.SendAsync(requestMessage, tokenSource.Token);
+                }
+            }
+            return await httpClient.SendAsync(requestMessage);
         }
 
         /// <summary>
